@@ -1,0 +1,6 @@
+namespace QuabeLix.LiveUpdate.Events
+{
+	/*** delegate definition ***/
+
+	public delegate void EventDownload(int newvalue);
+}

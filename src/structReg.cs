@@ -1,0 +1,22 @@
+namespace QuabeLix.LiveUpdate
+{
+	/// <summary>
+	/// Registration details edited through FrmRegistration. Langue and Newsletter are sent as
+	/// integers.
+	/// </summary>
+	public struct structReg
+	{
+	public string Name;
+	public string Address;
+	public string City;
+	public string Zip;
+	public string Phone;
+	public string Email;
+	public string Province;
+	public string Country;
+    public int Langue;
+	public string Region;
+	public string Level;
+	public int Newsletter;
+	}
+}
