@@ -19,7 +19,7 @@ namespace QuabeLix.LiveUpdate
   /// </summary>
   public class UpdateEngine
 	{
-		private const String URLSERVER = "https://www.updates.example/en/apprequest";
+		private static String URLSERVER { get { return Environment.GetEnvironmentVariable("QUABELIX_UPDATE_SERVER") ?? "https://www.updates.example/en/apprequest"; } }
 		private  Uri URL = new Uri(URLSERVER);
 		private CookieContainer CookieJar = new CookieContainer();
 		private HttpWebResponse HttpWResponse;

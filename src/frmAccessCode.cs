@@ -467,14 +467,16 @@ namespace QuabeLix.LiveUpdate
                 return;
             }
 
-            // If reading the install code throws, a new one is generated and stored, so the
-            // machine always has a code before any server call. A failing registration-code read
-            // is swallowed and leaves regCode empty.
+            // If reading the install code throws or finds none, a new one is generated and stored,
+            // so the machine always has a code before any server call. A failing registration-code
+            // read is swallowed and leaves regCode empty.
             RegManager rgMngr = new RegManager();
 
             try
             {
                 InstallCode = rgMngr.GetInstallCode();
+                if (InstallCode.Length == 0)
+                    throw new InvalidOperationException("No install code stored");
             }
             catch (Exception)
             {
