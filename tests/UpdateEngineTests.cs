@@ -26,11 +26,13 @@ namespace QuabeLix.LiveUpdate.Tests
 		}
 
 		[Fact]
-		public void LogInIsRefused()
+		public void LogInAndCloudBackupInfoAreRefused()
 		{
 			RequestData reply = engine.LogIn("ABCDEF-123456", "12-3456-7890-1234-5678-9012-6.40", "", "6.40-0", "");
+			RequestDataUtils cloudReply = engine.CloudBackup_GetInfo("ABCDEF-123456", "ABCDEF123456", "en", "6.40", "", "Unix", "6.18", "");
 
 			Assert.Equal("ACCESS_CODE_INVALID", reply.Status);
+			Assert.Equal("ACCESS_CODE_INVALID", cloudReply.Status);
 		}
 
 		[Fact]
