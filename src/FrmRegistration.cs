@@ -426,7 +426,7 @@ namespace QuabeLix.LiveUpdate
 			cmbNewsletter.DataSource=al;
 			cmbNewsletter.DisplayMember="Text";
 			cmbNewsletter.ValueMember="ID";
-			// This combo is bound and defaults to "Yes", but setResult does not read it.
+			// This combo is bound and defaults to "Yes"; setResult reads its ID into Newsletter.
 			cmbNewsletter.SelectedIndex=0;;
 
 			//-----
@@ -716,18 +716,20 @@ namespace QuabeLix.LiveUpdate
 				cmbCountry.SelectedValue=info.Country;
 				txtPhone.Text=info.Phone;
 				txtEmail.Text=info.Email;
+				cmbNewsletter.SelectedValue=info.Newsletter.ToString();
 			}
 		}
 
 		private void btSend_Click(object sender, System.EventArgs e)
 		{
 			// Index 0 of both the country and province lists is the blank "00" placeholder, so an
-			// index below 1 means nothing was chosen. The province is required even outside North
+			// index below 1 means nothing was chosen; a country whose ID is "00" is no choice either,
+			// wherever it stands in the list. The province is required even outside North
 			// America, which is why the list offers the "11" none entry at index 1. Likewise,
 			// "*Other*" in the country list counts as a choice. Names must be at least 2
 			// characters after trimming. This length check only screens out empty or one-character
 			// e-mail text before the real format check.
-			if (cmbCountry.SelectedIndex<1 || txtEmail.Text.Trim().Length<=1 || txtName.Text.Trim().Length<2 || cmbProvince.SelectedIndex<1)
+			if (cmbCountry.SelectedIndex<1 || (string)cmbCountry.SelectedValue=="00" || txtEmail.Text.Trim().Length<=1 || txtName.Text.Trim().Length<2 || cmbProvince.SelectedIndex<1)
 			{
 				// The message text comes from the localized resource table. The dialog stays open
 				// so the user can correct the fields.
@@ -779,7 +781,7 @@ namespace QuabeLix.LiveUpdate
 			info.Phone=txtPhone.Text;
 			info.Province=cmbProvince.SelectedValue.ToString();;
 			info.Zip=txtZip.Text;
-			info.Newsletter=0;
+			info.Newsletter=Convert.ToInt32(cmbNewsletter.SelectedValue);
 			// The language comes from the running program, not from cmbLangue. "fr" maps to 0 and
 			// any other value maps to 1, the same IDs cmbLangue uses for French and English.
 			if (QuabeLix.Version.QuabelixVersion.progLanguage=="fr")

@@ -161,24 +161,26 @@ namespace QuabeLix.LiveUpdate
 		/// </summary>
 		public String sendRegistration(String AccessCode)
 		{
-			FrmRegistration form = new FrmRegistration(this.info);
-			form.ShowDialog();
-			if (form.DialogResult != DialogResult.OK)
+			using (FrmRegistration form = new FrmRegistration(this.info))
 			{
-				return "CANCEL_REGISTRATION";
-			}
+				form.ShowDialog();
+				if (form.DialogResult != DialogResult.OK)
+				{
+					return "CANCEL_REGISTRATION";
+				}
 
-			// Kept in the field so the next registration form opens pre-filled with these answers.
-			this.info = form.getResult();
+				// Kept in the field so the next registration form opens pre-filled with these answers.
+				this.info = form.getResult();
+			}
 			String query = "cmd=REGISTRATION"
-				+ "&Address=" + this.info.Address
-				+ "&City=" + this.info.City
+				+ "&Address=" + Uri.EscapeDataString(this.info.Address)
+				+ "&City=" + Uri.EscapeDataString(this.info.City)
 				+ "&Country=" + this.info.Country
-				+ "&Email=" + this.info.Email
-				+ "&Name=" + this.info.Name
-				+ "&Phone=" + this.info.Phone
+				+ "&Email=" + Uri.EscapeDataString(this.info.Email)
+				+ "&Name=" + Uri.EscapeDataString(this.info.Name)
+				+ "&Phone=" + Uri.EscapeDataString(this.info.Phone)
 				+ "&Province=" + this.info.Province
-				+ "&Zip=" + this.info.Zip
+				+ "&Zip=" + Uri.EscapeDataString(this.info.Zip)
 				+ "&Langue=" + this.info.Langue.ToString()
 				+ "&Newsletter=" + this.info.Newsletter.ToString()
 				+ "&AccessCode=" + AccessCode
@@ -281,9 +283,10 @@ namespace QuabeLix.LiveUpdate
 
 				byte[] postBytes = Encoding.ASCII.GetBytes(postData);
 				request.ContentLength = postBytes.Length;
-				Stream requestStream = request.GetRequestStream();
-				requestStream.Write(postBytes, 0, postBytes.Length);
-				requestStream.Close();
+				using (Stream requestStream = request.GetRequestStream())
+				{
+					requestStream.Write(postBytes, 0, postBytes.Length);
+				}
 
 				// Only one response is held at a time. The previous one is closed here to release
 				// its connection before the next is stored.
@@ -297,6 +300,10 @@ namespace QuabeLix.LiveUpdate
 			}
 			catch (WebException ex)
 			{
+				if (ex.Response != null)
+				{
+					ex.Response.Close();
+				}
 				if (ex.Status == WebExceptionStatus.ProxyNameResolutionFailure)
 				{
 					MessageBox.Show(ex.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Hand);

@@ -682,10 +682,10 @@ namespace QuabeLix.LiveUpdate
                             RegManager rg1 = new RegManager();
                             // The new install code is stored in the registry before the server
                             // confirms. It stays in place even if the transfer then fails.
-                            String newInstallCode = rg1.GenInstallCode() + "-" + QuabelixVersion.InstallCodeVersion;
+                            String newInstallCode = rg1.GenInstallCode();
                             rg1.StoreInstallCode(newInstallCode);
-                            InstallCode = newInstallCode;
-                            RequestData rqTransfert = updateEng.acceptTransfert(AccessCode, newInstallCode, RegCode);
+                            GlobalPrefs.InstallCode = this.InstallCode = newInstallCode;
+                            RequestData rqTransfert = updateEng.acceptTransfert(AccessCode, newInstallCode + "-" + QuabelixVersion.InstallCodeVersion, RegCode);
                             if (rqTransfert.Status == "TRANFERT_END")
                             {
                                 success = MainLoginStatus.SuccessWithWarning;
@@ -805,10 +805,10 @@ namespace QuabeLix.LiveUpdate
                 if (registrationStatus == "REGISTRATION_VALID")
                 {
                     RegManager rg1 = new RegManager();
-                    String newInstallCode = rg1.GenInstallCode() + "-" + QuabelixVersion.InstallCodeVersion;
+                    String newInstallCode = rg1.GenInstallCode();
                     rg1.StoreInstallCode(newInstallCode);
-                    InstallCode = newInstallCode;
-                    RequestData rqTransfert = updateEng.acceptTransfert(AccessCode, newInstallCode, RegCode);
+                    GlobalPrefs.InstallCode = this.InstallCode = newInstallCode;
+                    RequestData rqTransfert = updateEng.acceptTransfert(AccessCode, newInstallCode + "-" + QuabelixVersion.InstallCodeVersion, RegCode);
                     if (rqTransfert.Status == "TRANFERT_END")
                     {
                         success = MainLoginStatus.SuccessWithWarning;
@@ -1201,7 +1201,7 @@ namespace QuabeLix.LiveUpdate
                     {
                         try
                         {
-                            Process.Start(@"QuabeLix-Update_Manager.exe");
+                            Process.Start(Path.Combine(Application.StartupPath, "QuabeLix-Update_Manager.exe"));
                             // Yes tells the caller the updater was started. If Process.Start
                             // throws, DialogResult stays None, and Close then ends the dialog with
                             // Cancel.
@@ -1322,6 +1322,7 @@ namespace QuabeLix.LiveUpdate
                         txtAccessCode.ReadOnly = false;
                         btDemo.Visible = true;
                         btQuit.Visible = true;
+                        btQuit.Enabled = true;
                         btLogIn.Enabled = true;
                         sbContOffLine.Visible = false;
                         label2.Visible = false;

@@ -16,6 +16,7 @@ namespace QuabeLix.LiveUpdate.Tests
 				TestEnv.Find<ComboBox>(f, "cmbProvince").SelectedValue = "QC";
 				TestEnv.Find<ComboBox>(f, "cmbCountry").SelectedValue = "CA";
 				TestEnv.Find<TextBox>(f, "txtEmail").Text = "marie@example.com";
+				TestEnv.Find<ComboBox>(f, "cmbNewsletter").SelectedValue = "1";
 				TestEnv.Find<Button>(f, "btSend").PerformClick();
 			});
 
@@ -26,6 +27,7 @@ namespace QuabeLix.LiveUpdate.Tests
 			Assert.Equal("QC", info.Province);
 			Assert.Equal("CA", info.Country);
 			Assert.Equal("marie@example.com", info.Email);
+			Assert.Equal(1, info.Newsletter);
 		}
 
 		[Fact]
@@ -36,7 +38,8 @@ namespace QuabeLix.LiveUpdate.Tests
 			earlier.Province = "TX";
 			earlier.Country = "US";
 			earlier.Email = "john@example.com";
-			string name = null, province = null, country = null, email = null;
+			earlier.Newsletter = 1;
+			string name = null, province = null, country = null, email = null, newsletter = null;
 
 			FrmRegistration form = new FrmRegistration(earlier);
 			DialogResult result = TestEnv.ShowDialog(form, f =>
@@ -45,11 +48,12 @@ namespace QuabeLix.LiveUpdate.Tests
 				province = (string)TestEnv.Find<ComboBox>(f, "cmbProvince").SelectedValue;
 				country = (string)TestEnv.Find<ComboBox>(f, "cmbCountry").SelectedValue;
 				email = TestEnv.Find<TextBox>(f, "txtEmail").Text;
+				newsletter = (string)TestEnv.Find<ComboBox>(f, "cmbNewsletter").SelectedValue;
 				TestEnv.Find<Button>(f, "btCancel").PerformClick();
 			});
 
 			Assert.Equal(DialogResult.Cancel, result);
-			Assert.Equal(new[] { "John Smith", "TX", "US", "john@example.com" }, new[] { name, province, country, email });
+			Assert.Equal(new[] { "John Smith", "TX", "US", "john@example.com", "1" }, new[] { name, province, country, email, newsletter });
 			Assert.Equal(earlier, form.getResult());
 		}
 	}

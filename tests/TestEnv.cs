@@ -1,10 +1,17 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using QuabeLix.Utils;
 using Xunit;
+using Timer = System.Windows.Forms.Timer;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -85,6 +92,35 @@ namespace QuabeLix.LiveUpdate.Tests
 		public static void UseServer(string url)
 		{
 			Environment.SetEnvironmentVariable("QUABELIX_UPDATE_SERVER", url ?? StandIn);
+		}
+
+		/// <summary>
+		/// Points UpdateEngine at a server of the test's own that answers every command with this
+		/// status, and gives the query values of each request it gets.
+		/// </summary>
+		public static List<NameValueCollection> UseServerAnswering(string status)
+		{
+			TcpListener port = new TcpListener(IPAddress.Loopback, 0);
+			port.Start();
+			string url = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port + "/";
+			port.Stop();
+			HttpListener server = new HttpListener();
+			server.Prefixes.Add(url);
+			server.Start();
+			List<NameValueCollection> queries = new List<NameValueCollection>();
+			byte[] reply = Encoding.ASCII.GetBytes("<QUABELIX><STATUS>" + status + "</STATUS><PARAMS></PARAMS></QUABELIX>");
+			new Thread(() =>
+			{
+				while (true)
+				{
+					HttpListenerContext request = server.GetContext();
+					queries.Add(request.Request.QueryString);
+					request.Response.OutputStream.Write(reply, 0, reply.Length);
+					request.Response.Close();
+				}
+			}) { IsBackground = true }.Start();
+			UseServer(url + "apprequest");
+			return queries;
 		}
 
 		public static T Find<T>(Form form, string name) where T : Control

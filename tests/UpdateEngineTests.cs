@@ -99,6 +99,16 @@ namespace QuabeLix.LiveUpdate.Tests
 				TestEnv.Find<Button>(f, "btSend").PerformClick();
 			});
 			Assert.Equal("REGISTRATION_INVALID", engine.sendRegistration("ABCDEF-123456"));
+
+			var sent = TestEnv.UseServerAnswering("REGISTRATION_VALID");
+			TestEnv.WhenShown<FrmRegistration>(f =>
+			{
+				TestEnv.Find<TextBox>(f, "txtAddress").Text = "12 #4 rue Tremblay & fils";
+				TestEnv.Find<Button>(f, "btSend").PerformClick();
+			});
+			Assert.Equal("REGISTRATION_VALID", engine.sendRegistration("ABCDEF-123456"));
+			Assert.Equal("12 #4 rue Tremblay & fils", sent[0]["Address"]);
+			Assert.Equal("Marie Tremblay", sent[0]["Name"]);
 		}
 	}
 }

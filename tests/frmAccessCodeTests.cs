@@ -51,6 +51,26 @@ namespace QuabeLix.LiveUpdate.Tests
 		}
 
 		[Fact]
+		public void ExpiredCodeLeavesQuitUsable()
+		{
+			TestEnv.UseServerAnswering("ACCESS_CODE_EXPIRED");
+			bool canQuit = false;
+
+			TestEnv.ShowDialog(new frmAccessCode(), f =>
+			{
+				TextBox code = TestEnv.Find<TextBox>(f, "txtAccessCode");
+				code.Focus();
+				code.Text = Code;
+				TestEnv.Find<Button>(f, "btLogIn").PerformClick();
+				canQuit = TestEnv.Find<Button>(f, "btQuit").Enabled;
+				f.Close();
+			});
+
+			Assert.True(canQuit);
+			Assert.Equal(Code, GlobalPrefs.AccessCode);
+		}
+
+		[Fact]
 		public void DemoClosesTheDialogInDemoMode()
 		{
 			frmAccessCode dialog = new frmAccessCode();

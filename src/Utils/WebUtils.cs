@@ -53,6 +53,14 @@ namespace QuabeLix.Utils
 				response = (HttpWebResponse)request.GetResponse();
 				return true;
 			}
+			catch (WebException ex)
+			{
+				if (ex.Response != null)
+				{
+					ex.Response.Close();
+				}
+				return false;
+			}
 			catch (Exception)
 			{
 				return false;
