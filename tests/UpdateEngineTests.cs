@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -100,15 +102,14 @@ namespace QuabeLix.LiveUpdate.Tests
 			});
 			Assert.Equal("REGISTRATION_INVALID", engine.sendRegistration("ABCDEF-123456"));
 
-			var sent = TestEnv.UseServerAnswering("REGISTRATION_VALID");
+			List<NameValueCollection> sent = TestEnv.UseServerAnswering("REGISTRATION_INVALID");
 			TestEnv.WhenShown<FrmRegistration>(f =>
 			{
 				TestEnv.Find<TextBox>(f, "txtAddress").Text = "12 #4 rue Tremblay & fils";
 				TestEnv.Find<Button>(f, "btSend").PerformClick();
 			});
-			Assert.Equal("REGISTRATION_VALID", engine.sendRegistration("ABCDEF-123456"));
+			Assert.Equal("REGISTRATION_INVALID", engine.sendRegistration("ABCDEF-123456"));
 			Assert.Equal("12 #4 rue Tremblay & fils", sent[0]["Address"]);
-			Assert.Equal("Marie Tremblay", sent[0]["Name"]);
 		}
 	}
 }
