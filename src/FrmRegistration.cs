@@ -427,7 +427,7 @@ namespace QuabeLix.LiveUpdate
 			cmbNewsletter.DisplayMember="Text";
 			cmbNewsletter.ValueMember="ID";
 			// This combo is bound and defaults to "Yes"; setResult reads its ID into Newsletter.
-			cmbNewsletter.SelectedIndex=0;;
+			cmbNewsletter.SelectedIndex=0;
 
 			//-----
 			al=new ArrayList();
@@ -438,7 +438,7 @@ namespace QuabeLix.LiveUpdate
 			cmbLangue.ValueMember="ID";
 			// setResult takes the language from the program's language instead of from this
 			// selection.
-			cmbLangue.SelectedIndex=0;;
+			cmbLangue.SelectedIndex=0;
 
 			//-------
 			
@@ -779,7 +779,7 @@ namespace QuabeLix.LiveUpdate
 			info.Email=txtEmail.Text;
 			info.Name=txtName.Text;
 			info.Phone=txtPhone.Text;
-			info.Province=cmbProvince.SelectedValue.ToString();;
+			info.Province=cmbProvince.SelectedValue.ToString();
 			info.Zip=txtZip.Text;
 			info.Newsletter=Convert.ToInt32(cmbNewsletter.SelectedValue);
 			// The language comes from the running program, not from cmbLangue. "fr" maps to 0 and
