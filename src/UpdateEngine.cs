@@ -209,10 +209,10 @@ namespace QuabeLix.LiveUpdate
 		/// Goes through WebUtils rather than this instance's connection state. Any network or parse
 		/// failure yields null rather than a status or an exception.
 		/// </summary>
-		public RequestDataUtils CloudBackup_GetInfo(String accoundID, String accountIdClean, String Lang, String version, String sport, String OS, String OSversion, String IpAddress)
+		public RequestDataUtils CloudBackup_GetInfo(String accountID, String accountIdClean, String Lang, String version, String sport, String OS, String OSversion, String IpAddress)
 		{
 			Uri requestUrl = new Uri(URLSERVER + "?cmd=CloudBackup_GetInfo"
-				+ "&AccessCode=" + accoundID
+				+ "&AccessCode=" + accountID
 				+ "&installcode=" + accountIdClean
 				+ "&lang=" + Lang
 				+ "&Version=" + version
